@@ -26,5 +26,7 @@ namespace ManageLiteAV
             Dispose(true);
             GC.SuppressFinalize(this);
         }
+
+        private nint m_oldExceptionFilter;
     }
 }

@@ -96,6 +96,120 @@ namespace ManageLiteAV
         private LogDelegate m_logDeleagte = null;
 
         // ------------------ constructor & destructor ------------------
+        private unsafe ITRTCCloud()
+        {
+            m_impl = Module1.getTRTCShareInstance();
+            m_cb_locker = new object();
+            m_callbacks = new List<ITRTCCloudCallback>();
+            m_videoRenderCallbacks = new Dictionary<string, ITRTCVideoRenderCallback>();
+            m_video_frame_cache = new Dictionary<string, TRTCVideoFrame>();
+            m_audio_frame_cache = new Dictionary<string, TRTCAudioFrame>();
+
+            m_callbackImpl = Module1.NativeNew<TRTCCloudCallbackImpl>();
+            m_videoRenderCallbackImpl = Module1.NativeNew<TRTCVideoRenderCallbackImpl>();
+            m_audioFrameCallbackImpl = Module1.NativeNew<TRTCAudioFrameCallbackImpl>();
+            m_logCallbackImpl = Module1.NativeNew<TRTCLogCallbackImpl>();
+
+            m_callbackImpl->onError = (delegate* unmanaged<TXLiteAVError, sbyte*, void*, void>)Marshal.GetFunctionPointerForDelegate(m_errorDelegate = onError);
+            m_callbackImpl->onWarning = (delegate* unmanaged<TXLiteAVWarning, sbyte*, void*, void>)Marshal.GetFunctionPointerForDelegate(m_warningDelegate = onWarning);
+            m_callbackImpl->onEnterRoom = (delegate* unmanaged<int, void>)Marshal.GetFunctionPointerForDelegate(m_enterRoomDelegate = onEnterRoom);
+            m_callbackImpl->onExitRoom = (delegate* unmanaged<int, void>)Marshal.GetFunctionPointerForDelegate(m_exitRoomDelegate = onExitRoom);
+            m_callbackImpl->onUserEnter = (delegate* unmanaged<sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_userEnterDelegate = onUserEnter);
+            m_callbackImpl->onUserExit = (delegate* unmanaged<sbyte*, int, void>)Marshal.GetFunctionPointerForDelegate(m_userExitDelegate = onUserExit);
+            m_callbackImpl->onRemoteUserEnterRoom = (delegate* unmanaged<sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_remoteUserEnterRoomDelegate = onRemoteUserEnterRoom);
+            m_callbackImpl->onRemoteUserLeaveRoom = (delegate* unmanaged<sbyte*, int, void>)Marshal.GetFunctionPointerForDelegate(m_remoteUserLeaveRoomDelegate = onRemoteUserLeaveRoom);
+            m_callbackImpl->onSwitchRole = (delegate* unmanaged<TXLiteAVError, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_switchRoleDelegate = onSwitchRole);
+            m_callbackImpl->onSwitchRoom = (delegate* unmanaged<TXLiteAVError, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_switchRoomDelegate = onSwitchRoom);
+            m_callbackImpl->onConnectOtherRoom = (delegate* unmanaged<sbyte*, TXLiteAVError, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_connectOtherRoomDelegate = onConnectOtherRoom);
+            m_callbackImpl->onDisconnectOtherRoom = (delegate* unmanaged<TXLiteAVError, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_disconnectOtherRoomDelegate = onDisconnectOtherRoom);
+            m_callbackImpl->onUserVideoAvailable = (delegate* unmanaged<sbyte*, byte, void>)Marshal.GetFunctionPointerForDelegate(m_userVideoAvailableDelegate = onUserVideoAvailable);
+            m_callbackImpl->onUserSubStreamAvailable = (delegate* unmanaged<sbyte*, byte, void>)Marshal.GetFunctionPointerForDelegate(m_userSubStreamAvailableDelegate = onUserSubStreamAvailable);
+            m_callbackImpl->onUserAudioAvailable = (delegate* unmanaged<sbyte*, byte, void>)Marshal.GetFunctionPointerForDelegate(m_userAudioAvailableDelegate = onUserAudioAvailable);
+            m_callbackImpl->onUserVoiceVolume = (delegate* unmanaged<liteav.TRTCVolumeInfo*, uint, uint, void>)Marshal.GetFunctionPointerForDelegate(m_userVoiceVolumeDelegate = onUserVoiceVolume);
+            m_callbackImpl->onStatistics = (delegate* unmanaged<liteav.TRTCStatistics*, void>)Marshal.GetFunctionPointerForDelegate(m_statisticsDelegate = onStatistics);
+            m_callbackImpl->onFirstVideoFrame = (delegate* unmanaged<sbyte*, TRTCVideoStreamType, int, int, void>)Marshal.GetFunctionPointerForDelegate(m_firstVideoFrameDelegate = onFirstVideoFrame);
+            m_callbackImpl->onFirstAudioFrame = (delegate* unmanaged<sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_firstAudioFrameDelegate = onFirstAudioFrame);
+            m_callbackImpl->onSendFirstLocalVideoFrame = (delegate* unmanaged<TRTCVideoStreamType, void>)Marshal.GetFunctionPointerForDelegate(m_sendFirstLocalVideoFrameDelegate = onSendFirstLocalVideoFrame);
+            m_callbackImpl->onSendFirstLocalAudioFrame = (delegate* unmanaged<void>)Marshal.GetFunctionPointerForDelegate(m_sendFirstLocalAudioFrameDelegate = onSendFirstLocalAudioFrame);
+            m_callbackImpl->onPlayBGMBegin = (delegate* unmanaged<TXLiteAVError, void>)Marshal.GetFunctionPointerForDelegate(m_playBGMBeginDelegate = onPlayBGMBegin);
+            m_callbackImpl->onPlayBGMProgress = (delegate* unmanaged<uint, uint, void>)Marshal.GetFunctionPointerForDelegate(m_playBGMProgressDelegate = onPlayBGMProgress);
+            m_callbackImpl->onPlayBGMComplete = (delegate* unmanaged<TXLiteAVError, void>)Marshal.GetFunctionPointerForDelegate(m_playBGMCompleteDelegate = onPlayBGMComplete);
+            m_callbackImpl->onConnectionLost = (delegate* unmanaged<void>)Marshal.GetFunctionPointerForDelegate(m_connectionLostDelegate = onConnectionLost);
+            m_callbackImpl->onTryToReconnect = (delegate* unmanaged<void>)Marshal.GetFunctionPointerForDelegate(m_tryToReconnectDelegate = onTryToReconnect);
+            m_callbackImpl->onConnectionRecovery = (delegate* unmanaged<void>)Marshal.GetFunctionPointerForDelegate(m_connectionRecoveryDelegate = onConnectionRecovery);
+            m_callbackImpl->onSpeedTest = (delegate* unmanaged<liteav.TRTCSpeedTestResult*, uint, uint, void>)Marshal.GetFunctionPointerForDelegate(m_speedTestDelegate = onSpeedTest);
+            m_callbackImpl->onCameraDidReady = (delegate* unmanaged<void>)Marshal.GetFunctionPointerForDelegate(m_cameraDidReadyDelegate = onCameraDidReady);
+            m_callbackImpl->onMicDidReady = (delegate* unmanaged<void>)Marshal.GetFunctionPointerForDelegate(m_micDidReadyDelegate = onMicDidReady);
+            m_callbackImpl->onDeviceChange = (delegate* unmanaged<sbyte*, TRTCDeviceType, TRTCDeviceState, void>)Marshal.GetFunctionPointerForDelegate(m_deviceChangeDelegate = onDeviceChange);
+            m_callbackImpl->onTestMicVolume = (delegate* unmanaged<uint, void>)Marshal.GetFunctionPointerForDelegate(m_testMicVolumeDelegate = onTestMicVolume);
+            m_callbackImpl->onTestSpeakerVolume = (delegate* unmanaged<uint, void>)Marshal.GetFunctionPointerForDelegate(m_testSpeakerVolumeDelegate = onTestSpeakerVolume);
+            m_callbackImpl->onAudioDeviceCaptureVolumeChanged = (delegate* unmanaged<uint, byte, void>)Marshal.GetFunctionPointerForDelegate(m_audioDeviceCaptureVolumeChangedDelegate = onAudioDeviceCaptureVolumeChanged);
+            m_callbackImpl->onAudioDevicePlayoutVolumeChanged = (delegate* unmanaged<uint, byte, void>)Marshal.GetFunctionPointerForDelegate(m_audioDevicePlayoutVolumeChangedDelegate = onAudioDevicePlayoutVolumeChanged);
+            m_callbackImpl->onRecvCustomCmdMsg = (delegate* unmanaged<sbyte*, int, uint, byte*, uint, void>)Marshal.GetFunctionPointerForDelegate(m_recvCustomCmdMsgDelegate = onRecvCustomCmdMsg);
+            m_callbackImpl->onMissCustomCmdMsg = (delegate* unmanaged<sbyte*, int, int, int, void>)Marshal.GetFunctionPointerForDelegate(m_missCustomCmdMsgDelegate = onMissCustomCmdMsg);
+            m_callbackImpl->onRecvSEIMsg = (delegate* unmanaged<sbyte*, byte*, uint, void>)Marshal.GetFunctionPointerForDelegate(m_recvSEIMsgDelegate = onRecvSEIMsg);
+            m_callbackImpl->onStartPublishing = (delegate* unmanaged<int, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_startPublishingDelegate = onStartPublishing);
+            m_callbackImpl->onStopPublishing = (delegate* unmanaged<int, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_stopPublishingDelegate = onStopPublishing);
+            m_callbackImpl->onStartPublishCDNStream = (delegate* unmanaged<int, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_startPublishCDNStreamDelegate = onStartPublishCDNStream);
+            m_callbackImpl->onStopPublishCDNStream = (delegate* unmanaged<int, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_stopPublishCDNStreamDelegate = onStopPublishCDNStream);
+            m_callbackImpl->onSetMixTranscodingConfig = (delegate* unmanaged<int, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_setMixTranscodingConfigDelegate = onSetMixTranscodingConfig);
+            m_callbackImpl->onAudioEffectFinished = (delegate* unmanaged<int, int, void>)Marshal.GetFunctionPointerForDelegate(m_audioEffectFinishedDelegate = onAudioEffectFinished);
+            m_callbackImpl->onScreenCaptureCovered = (delegate* unmanaged<void>)Marshal.GetFunctionPointerForDelegate(m_screenCaptureCoveredDelegate = onScreenCaptureCovered);
+            m_callbackImpl->onScreenCaptureStarted = (delegate* unmanaged<void>)Marshal.GetFunctionPointerForDelegate(m_screenCaptureStartedDelegate = onScreenCaptureStarted);
+            m_callbackImpl->onScreenCapturePaused = (delegate* unmanaged<int, void>)Marshal.GetFunctionPointerForDelegate(m_screenCapturePausedDelegate = onScreenCapturePaused);
+            m_callbackImpl->onScreenCaptureResumed = (delegate* unmanaged<int, void>)Marshal.GetFunctionPointerForDelegate(m_screenCaptureResumedDelegate = onScreenCaptureResumed);
+            m_callbackImpl->onScreenCaptureStoped = (delegate* unmanaged<int, void>)Marshal.GetFunctionPointerForDelegate(m_screenCaptureStopedDelegate = onScreenCaptureStoped);
+            m_callbackImpl->onSnapshotComplete = (delegate* unmanaged<sbyte*, TRTCVideoStreamType, sbyte*, uint, uint, uint, TRTCVideoPixelFormat, void>)Marshal.GetFunctionPointerForDelegate(m_snapshotCompleteDelegate = onSnapshotComplete);
+            m_callbackImpl->onRemoteVideoStatusUpdated = (delegate* unmanaged<sbyte*, TRTCVideoStreamType, TRTCAVStatusType, TRTCAVStatusChangeReason, void*, void>)Marshal.GetFunctionPointerForDelegate(m_remoteVideoStatusUpdatedDelegate = onRemoteVideoStatusUpdated);
+            m_callbackImpl->onLocalRecordBegin = (delegate* unmanaged<int, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_localRecordBeginDelegate = onLocalRecordBegin);
+            m_callbackImpl->onLocalRecording = (delegate* unmanaged<int, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_localRecordingDelegate = onLocalRecording);
+            m_callbackImpl->onLocalRecordComplete = (delegate* unmanaged<int, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_localRecordCompleteDelegate = onLocalRecordComplete);
+            m_videoRenderCallbackImpl->onRenderVideoFrame = (delegate* unmanaged<sbyte*, TRTCVideoStreamType, liteav.TRTCVideoFrame*, void>)Marshal.GetFunctionPointerForDelegate(m_renderVideoFramedelegate = onRenderVideoFrame);
+            m_audioFrameCallbackImpl->onCapturedRawAudioFrame = (delegate* unmanaged<liteav.TRTCAudioFrame*, void>)Marshal.GetFunctionPointerForDelegate(m_capturedAudioFrameDelegate = onCapturedRawAudioFrame);
+            m_audioFrameCallbackImpl->onPlayAudioFrame = (delegate* unmanaged<liteav.TRTCAudioFrame*, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_playAudioFrameDelegate = onPlayAudioFrame);
+            m_audioFrameCallbackImpl->onMixedPlayAudioFrame = (delegate* unmanaged<liteav.TRTCAudioFrame*, void>)Marshal.GetFunctionPointerForDelegate(m_mixedPlayAudioFrameDelegate = onMixedPlayAudioFrame);
+            m_audioFrameCallbackImpl->onLocalProcessedAudioFrame = (delegate* unmanaged<liteav.TRTCAudioFrame*, void>)Marshal.GetFunctionPointerForDelegate(m_localProcessedAudioFrameDelegate = onLocalProcessedAudioFrame);
+            m_logCallbackImpl->onLog = (delegate* unmanaged<sbyte*, TRTCLogLevel, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_logDeleagte = onLog);
+
+            m_impl->addCallback(m_callbackImpl);
+            m_impl->setVideoRenderCallback(m_videoRenderCallbackImpl);
+            m_impl->setAudioFrameCallback(m_audioFrameCallbackImpl);
+            m_impl->setLogCallback(m_logCallbackImpl);
+
+            m_deviceManager = new ITXDeviceManager(m_impl->getDeviceManager());
+            m_audioEffectManager = ITXAudioEffectManager.createInstance(m_impl->getAudioEffectManager());
+        }
+
+        /// <summary>
+        /// Takes the callback objects back from the native instance and frees them, disposes the
+        /// managers, then frees the native instance, so the next getTRTCShareInstance builds afresh.
+        /// </summary>
+        private unsafe void finalizeNative()
+        {
+            if (m_impl == null) return;
+
+            m_impl->removeCallback(m_callbackImpl);
+            m_impl->setVideoRenderCallback(null);
+            m_impl->setAudioFrameCallback(null);
+            m_impl->setLogCallback(null);
+            Module1.NativeDelete(m_callbackImpl);
+            Module1.NativeDelete(m_videoRenderCallbackImpl);
+            Module1.NativeDelete(m_audioFrameCallbackImpl);
+            Module1.NativeDelete(m_logCallbackImpl);
+            m_callbackImpl = null;
+            m_videoRenderCallbackImpl = null;
+            m_audioFrameCallbackImpl = null;
+            m_logCallbackImpl = null;
+
+            m_deviceManager.Dispose();
+            m_deviceManager = null;
+            ITXAudioEffectManager.destroyInstance();
+            m_audioEffectManager = null;
+
+            Module1.destroyTRTCShareInstance();
+            m_impl = null;
+        }
+
         private void destroyObserver()
         {
             finalizeNative();
@@ -178,6 +292,48 @@ namespace ManageLiteAV
 
         public ITXDeviceManager getDeviceManager() { return m_deviceManager; }
         public ITXAudioEffectManager getAudioEffectManager() { return m_audioEffectManager; }
+
+        // ------------------ callback registration ------------------
+        public void addCallback(ITRTCCloudCallback callback)
+        {
+            using (@lock _lock1 = new @lock(m_cb_locker))
+            {
+                m_callbacks.Add(callback);
+            }
+        }
+
+        public void removeCallback(ITRTCCloudCallback callback)
+        {
+            using (@lock _lock1 = new @lock(m_cb_locker))
+            {
+                m_callbacks.Remove(callback);
+            }
+        }
+
+        /// <summary>
+        /// The native side gives the local stream's frames with an empty user id.
+        /// </summary>
+        public void setLocalVideoRenderCallback(ITRTCVideoRenderCallback callback)
+        {
+            setRemoteVideoRenderCallback("", callback);
+        }
+
+        /// <summary>
+        /// A null callback removes the one set for userId.
+        /// </summary>
+        public void setRemoteVideoRenderCallback(string userId, ITRTCVideoRenderCallback callback)
+        {
+            using (@lock _lock1 = new @lock(m_videoRenderCallbacks))
+            {
+                if (callback == null)
+                    m_videoRenderCallbacks.Remove(userId);
+                else
+                    m_videoRenderCallbacks[userId] = callback;
+            }
+        }
+
+        public void setAudioFrameCallback(ITRTCAudioFrameCallback callback) { m_audioFrameCallback = callback; }
+        public void setLogCallback(ITRTCLogCallback callback) { m_logCallback = callback; }
 
         // ------------------ obsoleted functions ------------------
         [Obsolete("use selectScreenCaptureTarget(TRTCScreenCaptureSourceInfo,RECT,TRTCScreenCaptureProperty) instead")]

@@ -17,8 +17,38 @@ using System.Runtime.ExceptionServices;
 namespace ManageLiteAV {
     public partial class ITXLiteAVLocalRecord : IDisposable {
 
+        private unsafe ITXLiteAVLocalRecord() {
+            m_cb_locker = new Object();
+            m_LiteAVLocalRecord = Module1.getLiteAVLocalRecordInstance();
+            m_LiteAVLocalRecordCallbackImpl = Module1.NativeNew<ITXLiteAVLocalRecordCallbackImpl>();
+            m_LiteAVLocalRecordCallbackImpl->OnRecordError = (delegate* unmanaged<TXLiteAVLocalRecordError, sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_recordErrorDelegate = OnRecordError);
+            m_LiteAVLocalRecordCallbackImpl->OnRecordComplete = (delegate* unmanaged<sbyte*, void>)Marshal.GetFunctionPointerForDelegate(m_recordCompleteDelegate = OnRecordComplete);
+            m_LiteAVLocalRecordCallbackImpl->OnRecordProgress = (delegate* unmanaged<int, int, int, int, void>)Marshal.GetFunctionPointerForDelegate(m_recordProgressDelegate = OnRecordProgress);
+            m_LiteAVLocalRecord->setCallback(m_LiteAVLocalRecordCallbackImpl);
+        }
+
+        /// <summary>
+        /// A null callback stops delivery.
+        /// </summary>
+        public void setCallback(ITXLiteAVLocalRecordCallback callback) {
+            lock (m_cb_locker) {
+                m_LiteAVLocalRecordCallback = callback;
+            }
+        }
+
         private void DoCleanupFunc() {
             this.DoUnmanagedCleanupFunc();
+        }
+
+        private unsafe void DoUnmanagedCleanupFunc() {
+            if (m_LiteAVLocalRecord == null)
+                return;
+
+            m_LiteAVLocalRecord->setCallback(null);
+            Module1.NativeDelete(m_LiteAVLocalRecordCallbackImpl);
+            m_LiteAVLocalRecordCallbackImpl = null;
+            Module1.destroyLiteAVLocalRecordInstance();
+            m_LiteAVLocalRecord = null;
         }
 
         public static ITXLiteAVLocalRecord GetLiteAVLocalRecordInstance() {

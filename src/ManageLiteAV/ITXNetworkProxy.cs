@@ -69,6 +69,15 @@ namespace ManageLiteAV
         {
             this.DoUnmanagedCleanupFunc();
         }
+
+        private unsafe void DoUnmanagedCleanupFunc()
+        {
+            if (m_network_proxy != null)
+            {
+                Module1.destroyTXNetworkProxy(m_network_proxy);
+                m_network_proxy = null;
+            }
+        }
        
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)

@@ -68,6 +68,66 @@ namespace ManageLiteAV
         private PlayProgressDelegate playProgressDelegate_;
         private CompleteDelegate completeDelegate_;
      
+        /// <summary>
+        /// Made once over the native manager by ITRTCCloud's constructor.
+        /// </summary>
+        internal static unsafe ITXAudioEffectManager createInstance(liteav.ITXAudioEffectManager* manager)
+        {
+            if (sInstance == null)
+            {
+                lock (slocker)
+                {
+                    if (sInstance != null) return sInstance;
+                    sInstance = new ITXAudioEffectManager(manager);
+                }
+            }
+            return sInstance;
+        }
+
+        /// <summary>
+        /// Disposed and cleared when the shared ITRTCCloud is destroyed.
+        /// </summary>
+        internal static void destroyInstance()
+        {
+            lock (slocker)
+            {
+                if (sInstance == null) return;
+                sInstance.Dispose();
+                sInstance = null;
+            }
+        }
+
+        private unsafe ITXAudioEffectManager(liteav.ITXAudioEffectManager* manager)
+        {
+            audio_effect_manager_ = manager;
+        }
+
+        /// <summary>
+        /// The observer receives the playback events of musicId, and of every music id set before.
+        /// </summary>
+        public unsafe void setMusicObserver(int musicId, ITXMusicPlayObserver observer)
+        {
+            music_play_observer_callback_ = observer;
+            if (music_play_observer_impl_ == null)
+            {
+                music_play_observer_impl_ = Module1.NativeNew<TXMusicPlayObserverImpl>();
+                music_play_observer_impl_->onStart = (delegate* unmanaged<int, int, void>)Marshal.GetFunctionPointerForDelegate(startDelegate_ = onStart);
+                music_play_observer_impl_->onPlayProgress = (delegate* unmanaged<int, int, int, void>)Marshal.GetFunctionPointerForDelegate(playProgressDelegate_ = onPlayProgress);
+                music_play_observer_impl_->onComplete = (delegate* unmanaged<int, int, void>)Marshal.GetFunctionPointerForDelegate(completeDelegate_ = onComplete);
+            }
+            audio_effect_manager_->setMusicObserver(musicId, music_play_observer_impl_);
+        }
+
+        private unsafe void DoUnmanagedCleanupFunc()
+        {
+            if (music_play_observer_impl_ != null)
+            {
+                audio_effect_manager_->removeMusicObserver(music_play_observer_impl_);
+                Module1.NativeDelete(music_play_observer_impl_);
+                music_play_observer_impl_ = null;
+            }
+        }
+
         private unsafe void DoCleanupFuncClean()
         {
             this.DoUnmanagedCleanupFunc();

@@ -22,6 +22,11 @@ namespace ManageLiteAV {
     /// </summary>
     public class ITXDeviceManager : IDisposable
     {
+        internal unsafe ITXDeviceManager(liteav.ITXDeviceManager* device_manager)
+        {
+            this.device_manager_ = device_manager;
+        }
+
         private unsafe void DoCleanupFuncClean()
         {
             this.device_manager_ = null;
