@@ -87,13 +87,9 @@ namespace liteav
             get { return (Dictionary<int, IntPtr>)GCHandle.FromIntPtr(observers).Target; }
         }
 
-        /// <summary>
-        /// A null observer removes the one kept for musicId.
-        /// </summary>
         public void setMusicObserver(int musicId, TXMusicPlayObserverImpl* observer)
         {
-            if (observer == null) table.Remove(musicId);
-            else table[musicId] = (IntPtr)observer;
+            table[musicId] = (IntPtr)observer;
         }
 
         /// <summary>
