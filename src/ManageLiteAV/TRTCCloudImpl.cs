@@ -2,9 +2,9 @@
  * Holds music playback settings, the audio effect manager wrapper that relays native music
  * playback events to a managed observer, and the classes that carry local, remote and overall call
  * statistics. onStart, onPlayProgress and onComplete pass their arguments unchanged to
- * music_play_observer_callback_. Explicit disposal runs the unmanaged cleanup, then disposes the
- * observer if it implements IDisposable and drops it; the other dispose path only runs the
- * unmanaged cleanup.
+ * music_play_observer_callback_, and drop them while none is set. Explicit disposal runs the
+ * unmanaged cleanup, then disposes the observer if it implements IDisposable and drops it; the
+ * other dispose path only runs the unmanaged cleanup.
  */
 using System;
 using liteav;
@@ -147,17 +147,17 @@ namespace ManageLiteAV
 
         private void onStart(int id, int errCode)
         {
-            this.music_play_observer_callback_.onStart(id, errCode);
+            this.music_play_observer_callback_?.onStart(id, errCode);
         }
 
         private void onPlayProgress(int id, int curPtsMS, int durationMS)
         {
-            this.music_play_observer_callback_.onPlayProgress(id, curPtsMS, durationMS);
+            this.music_play_observer_callback_?.onPlayProgress(id, curPtsMS, durationMS);
         }
 
         private void onComplete(int id, int errCode)
         {
-            this.music_play_observer_callback_.onComplete(id, errCode);
+            this.music_play_observer_callback_?.onComplete(id, errCode);
         }
 
 

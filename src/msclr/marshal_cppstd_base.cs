@@ -138,10 +138,12 @@ namespace msclr
 
             private void ErrorRoutine()
             {
-                // The zero check skips FreeHGlobal for the null-string case from the constructor.
+                // The zero check skips FreeHGlobal for the null-string case from the constructor
+                // and for every dispose after the first.
                 if (this._ip != IntPtr.Zero)
                 {
                    System.Runtime.InteropServices.Marshal.FreeHGlobal(this._ip);
+                   this._ip = IntPtr.Zero;
                 }
             }
 

@@ -11,12 +11,15 @@ namespace ManageLiteAV.Tests
         [Fact]
         public void MusicPlaybackEventsReachTheObserver()
         {
-            ITRTCCloud.getTRTCShareInstance().getAudioEffectManager().setMusicObserver(7, Recorder.Create<ITXMusicPlayObserver>(out Recorder log));
+            ITXAudioEffectManager effects = ITRTCCloud.getTRTCShareInstance().getAudioEffectManager();
+            effects.setMusicObserver(7, Recorder.Create<ITXMusicPlayObserver>(out Recorder log));
             TXMusicPlayObserverImpl* observer = Module1.getTRTCShareInstance()->audioEffectManager->getMusicObserver(7);
 
             observer->onStart(7, 0);
             observer->onPlayProgress(7, 1500, 3000);
             observer->onComplete(7, -1);
+            effects.setMusicObserver(7, null);
+            observer->onStart(7, 0);
 
             Assert.Equal(new[] { "onStart(7, 0)", "onPlayProgress(7, 1500, 3000)", "onComplete(7, -1)" }, log.Lines);
         }
