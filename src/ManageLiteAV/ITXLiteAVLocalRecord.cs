@@ -104,8 +104,8 @@ namespace ManageLiteAV {
         private delegate void OnRecordProgressDelegate(int duration, int fileSize, int width, int height);
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-            if (A_0) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            if (disposing) {
                 this.DoUnmanagedCleanupFunc();
             }
             else {

@@ -26,7 +26,7 @@ namespace ManageLiteAV
 
         private unsafe liteav.ITXDeviceCollection *device_collection_;
         
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
         }
         public void Dispose()
@@ -52,7 +52,7 @@ namespace ManageLiteAV
 
         private unsafe liteav.ITXDeviceInfo* device_info_;
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
         }
         public void Dispose()

@@ -54,10 +54,10 @@ namespace msclr
                 }
             }
 
-            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
             {
                 // Cleanup runs only for true, which the public Dispose always passes.
-                if (A_0)
+                if (disposing)
                 {
                     this.DoCleanupFuncClean();
                 }
@@ -95,9 +95,9 @@ namespace msclr
             }
         
             [HandleProcessCorruptedStateExceptions]
-            protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+            protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
             {
-                if (A_0)
+                if (disposing)
                 {
                     // Both branches free the same native pointer through Module1.NativeDelete.
                     Module1.NativeDelete((void*)this._ptr);
@@ -148,9 +148,9 @@ namespace msclr
             }
 
             [HandleProcessCorruptedStateExceptions]
-            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
             {
-                if (A_0)
+                if (disposing)
                 {
                     this.ErrorRoutine();
                 }

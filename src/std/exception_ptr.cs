@@ -15,15 +15,15 @@ namespace std
     unsafe struct exception_ptr
     {
         [System.Runtime.CompilerServices.SpecialName()]
-        public unsafe static void op_Assign(exception_ptr* A_0, exception_ptr* A_1)
+        public unsafe static void op_Assign(exception_ptr* dest, exception_ptr* src)
         {
-            Module1.__ExceptionPtrCopy((void*)A_0, (void*)A_1);
+            Module1.__ExceptionPtrCopy((void*)dest, (void*)src);
         }
 
         [System.Runtime.CompilerServices.SpecialName()]
-        public unsafe static void op_Destructor(exception_ptr* A_0)
+        public unsafe static void op_Destructor(exception_ptr* ptr)
         {
-            Module1.__ExceptionPtrDestroy((void*)A_0);
+            Module1.__ExceptionPtrDestroy((void*)ptr);
         }
     }
 }
