@@ -1,9 +1,9 @@
 /*
  * Manages the lifetime of memory handed to native code. marshal_context keeps a list of cleanup
- * objects and disposes each in turn. ha releases a native buffer through Module1.NativeDelete. hb
- * copies a managed string into unmanaged UTF-16 memory, gives the caller its address and frees it
- * on disposal. The static _Needs_Context flag on context_node_base is true, and hc hides it with
- * its own false copy.
+ * objects and disposes each in turn. context_node_ansi_string releases a native buffer through
+ * Module1.NativeDelete. context_node_unicode_string copies a managed string into unmanaged UTF-16
+ * memory, gives the caller its address and frees it on disposal. The static _Needs_Context flag on
+ * context_node_base is true, and context_node_no_marshal hides it with its own false copy.
  */
 using System;
 using System.Collections.Generic;
@@ -79,7 +79,7 @@ namespace msclr
         }
 
 
-        class ha : context_node_base, IDisposable
+        class context_node_ansi_string : context_node_base, IDisposable
         {
             private unsafe sbyte *_ptr;
 
@@ -114,7 +114,7 @@ namespace msclr
             }
         }
 
-        class hb : context_node_base, IDisposable
+        class context_node_unicode_string : context_node_base, IDisposable
         {
             private nint _ip;
 
@@ -123,7 +123,7 @@ namespace msclr
             /// written into *_to_object; the copy stays valid until this object is disposed. A null
             /// string gives IntPtr.Zero, so the caller receives a null pointer.
             /// </summary>
-            public unsafe hb(char **_to_object, string _from_object)
+            public unsafe context_node_unicode_string(char **_to_object, string _from_object)
             {
                 nint _temp;
                 _temp = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(_from_object);
@@ -133,10 +133,10 @@ namespace msclr
 
             private void DoCleanupFuncClean()
             {
-                this.ErrorRoutine();
+                this.FreeString();
             }
 
-            private void ErrorRoutine()
+            private void FreeString()
             {
                 // The zero check skips FreeHGlobal for the null-string case from the constructor
                 // and for every dispose after the first.
@@ -152,11 +152,11 @@ namespace msclr
             {
                 if (disposing)
                 {
-                    this.ErrorRoutine();
+                    this.FreeString();
                 }
                 else
                 {
-                    this.ErrorRoutine();
+                    this.FreeString();
                 }
             }
             public void Dispose()
