@@ -599,7 +599,7 @@ namespace ManageLiteAV
                     for (uint i = 0; i < userVolumesCount; ++i)
                     {
                         TRTCVolumeInfo volameInfo = new TRTCVolumeInfo();
-                        volameInfo.userId = Module1.AnsiToCLRString((sbyte*)userVolumes[i].userId);
+                        volameInfo.userId = Module1.AnsiToCLRString(userVolumes[i].userId);
                         volameInfo.volume = (uint)userVolumes[i].volume;
                         userVolumesArry[i] = (volameInfo);
                     }

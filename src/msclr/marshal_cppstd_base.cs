@@ -86,12 +86,12 @@ namespace msclr
 
             private unsafe void DoCleanupFuncClean()
             {
-                Module1.NativeDelete((void*)this._ptr);
+                Module1.NativeDelete(this._ptr);
             }
 
             private unsafe void DoCleanupFunc()
             {
-                Module1.NativeDelete((void*)this._ptr);
+                Module1.NativeDelete(this._ptr);
             }
         
             [HandleProcessCorruptedStateExceptions]
@@ -100,7 +100,7 @@ namespace msclr
                 if (disposing)
                 {
                     // Both branches free the same native pointer through Module1.NativeDelete.
-                    Module1.NativeDelete((void*)this._ptr);
+                    Module1.NativeDelete(this._ptr);
                 }
                 else
                 {
@@ -125,10 +125,8 @@ namespace msclr
             /// </summary>
             public unsafe context_node_unicode_string(char **_to_object, string _from_object)
             {
-                nint _temp;
-                _temp = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(_from_object);
-                _ip = _temp;
-                *_to_object = (char*)((IntPtr)_ip).ToPointer();
+                _ip = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(_from_object);
+                *_to_object = (char*)_ip;
             }
 
             private void DoCleanupFuncClean()

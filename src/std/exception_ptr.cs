@@ -17,13 +17,13 @@ namespace std
         [System.Runtime.CompilerServices.SpecialName()]
         public unsafe static void op_Assign(exception_ptr* dest, exception_ptr* src)
         {
-            Module1.__ExceptionPtrCopy((void*)dest, (void*)src);
+            Module1.__ExceptionPtrCopy(dest, src);
         }
 
         [System.Runtime.CompilerServices.SpecialName()]
         public unsafe static void op_Destructor(exception_ptr* ptr)
         {
-            Module1.__ExceptionPtrDestroy((void*)ptr);
+            Module1.__ExceptionPtrDestroy(ptr);
         }
     }
 }
